@@ -1,0 +1,243 @@
+using Newtonsoft.Json;
+using PlataformaOnline.Helpers;
+using PlataformaOnline.ModelsVisa;
+using System;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Text;
+using System.Web.Mvc;
+
+namespace PlataformaOnline.Controllers
+{
+    public class PagosController : Controller
+    {
+        public string url;
+        public double amountPay;
+        public string credentials;
+        public string purchasenumber;
+
+        private Global _global = new Global();
+        private ConfiguracionVisa configuracionVisa = new ConfiguracionVisa();
+
+        public PagosController()
+        {
+            _global.ValidarSesion();
+        }
+        public ActionResult Index()
+        {
+            GenerarBoton();
+            return View();
+        }
+
+        /// <summary>
+        /// Runs three steps in order: fetch a security token, open a payment session with it, then
+        /// fill ViewBag and the session with the data the pay button and Respuesta need. Each step
+        /// waits on the previous HTTP result.
+        /// </summary>
+        private void GenerarBoton()
+        {
+            HttpClient client = new HttpClient();
+            // Basic authentication is the user and password joined by a colon and Base64-encoded
+            // in ASCII.
+            credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(configuracionVisa.user + ":" + configuracionVisa.password));
+            amountPay = Convert.ToDouble(99.45);
+
+            System.Net.ServicePointManager.Expect100Continue = true;
+            // These settings are process-wide and affect every outgoing connection in the
+            // application, not only the gateway calls.
+            System.Net.ServicePointManager.SecurityProtocol = System.Net.SecurityProtocolType.Tls12;
+            System.Net.ServicePointManager.DefaultConnectionLimit = 9999;
+            this.url = "https://" + configuracionVisa.endpointurl + "/api.security/v1/security";
+            client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", credentials);
+            var response = client.GetAsync(url).Result;
+            var security = response.Content.ReadAsStringAsync().Result;
+
+            try
+            {
+                var sesion = security;
+
+                // Respuesta reads this token from the session to authorize the payment, so it must
+                // be stored before the page is shown.
+                Session["sesionPay"] = sesion;
+
+                MerchantDefineData merchantDefineDataGeneric = new MerchantDefineData();
+                merchantDefineDataGeneric.MDD4 = "accept@cybersource.com";
+                merchantDefineDataGeneric.MDD21 = '1';
+                merchantDefineDataGeneric.MDD32 = "2234";
+                merchantDefineDataGeneric.MDD75 = "Registrado";
+                merchantDefineDataGeneric.MDD77 = 234;
+                Antifraud antifraud = new Antifraud();
+                var ipaddress = _global.GetIP4Address();
+                Session["IP4Address"] = ipaddress;
+                antifraud.clientIp = ipaddress;
+                antifraud.merchantDefineData = merchantDefineDataGeneric;
+                var body = new SesionTokenRequest
+                {
+                    channel = configuracionVisa.channel,
+                    amount = amountPay,
+                    recurrenceMaxAmount = 0,
+                    antifraud = antifraud
+                };
+
+                var jsonSesion = JsonConvert.SerializeObject(body);
+                this.url = "https://" + configuracionVisa.endpointurl + "/api.ecommerce/v2/ecommerce/token/session/" + configuracionVisa.merchantId;
+
+                HttpClient client2 = new HttpClient();
+                // The body read from the security endpoint is sent unchanged as the Authorization
+                // header, so it must not be parsed or reformatted first.
+                client2.DefaultRequestHeaders.Add("Authorization", sesion);
+                var content = new StringContent(jsonSesion, Encoding.UTF8, "application/json");
+
+                response = client2.PostAsync(this.url, content).Result;
+                security = response.Content.ReadAsStringAsync().Result;
+
+                try
+                {
+                    var jsonData = JsonConvert.DeserializeObject<SesionTokenResponse>(security);
+
+                    ViewBag.sessionToken = jsonData.sessionKey;
+                    ViewBag.merchantId = configuracionVisa.merchantId;
+                    ViewBag.channel = configuracionVisa.channel;
+                    ViewBag.buttonSize = configuracionVisa.buttonSize;
+                    ViewBag.buttonColor = configuracionVisa.buttonColor;
+                    ViewBag.merchantLogo = configuracionVisa.merchantLogo;
+                    ViewBag.merchantName = configuracionVisa.merchantName;
+                    ViewBag.formButtonColor = configuracionVisa.formButtonColor;
+                    // The purchase number shown on the button and the one stored in the session
+                    // order are the same value; changing one without the other makes the
+                    // authorization refer to a different purchase.
+                    purchasenumber = SiguienteEntero(1000, 9999).ToString();
+
+                    ViewBag.purchasenumber = purchasenumber;
+                    ViewBag.amount = amountPay.ToString();
+                    ViewBag.recurrence = configuracionVisa.recurrence;
+                    ViewBag.expirationminutes = configuracionVisa.expirationminutes;
+                    ViewBag.timeouturl = configuracionVisa.timeouturl;
+                    ViewBag.cardholdername = "Prueba";
+                    ViewBag.cardholderlastname = "Demo";
+                    ViewBag.cardholderemail = "accept@cybersource.com";
+                    ViewBag.showamount = configuracionVisa.showamount;
+                    ViewBag.usertoken = "";
+                    ViewBag.operacion = configuracionVisa.operacion;
+
+                    var orderData = new Order
+                    {
+                        purchaseNumber = purchasenumber,
+                        amount = amountPay,
+                        currency = configuracionVisa.currency
+                    };
+                    var jsonOrder = JsonConvert.SerializeObject(orderData);
+
+                    // The order is kept as JSON in the session because Respuesta runs in a later
+                    // request and rebuilds the order from it, adding the transaction token.
+                    Session["_order"] = jsonOrder;
+                    Session["_operacion"] = configuracionVisa.operacion;
+                    Session["_merchantId"] = configuracionVisa.merchantId;
+                }
+                catch (System.Net.WebException webError)
+                {
+                    string errorText = webError.Message.ToString();
+                }
+            }
+            catch (System.Net.WebException webError)
+            {
+                security = webError.Message.ToString();
+            }
+        }
+
+        /// <summary>
+        /// Draws a uniform integer from a cryptographic generator. minimo must be below maximo;
+        /// with equal bounds rango is zero and the modulo throws.
+        /// </summary>
+        private static int SiguienteEntero(int minimo, int maximo)
+        {
+            uint rango = (uint)(maximo - minimo);
+            // Values at or above limite are rejected so every residue modulo rango occurs equally
+            // often; without this loop the low results would be slightly favoured.
+            uint limite = uint.MaxValue - (uint.MaxValue % rango);
+            byte[] buffer = new byte[4];
+            using (var rng = new RNGCryptoServiceProvider())
+            {
+                uint valor;
+                do
+                {
+                    rng.GetBytes(buffer);
+                    valor = BitConverter.ToUInt32(buffer, 0);
+                } while (valor >= limite);
+                // The result lies in [minimo, maximo), so maximo itself is never returned. With
+                // 1000 and 9999, rango is 8999 and a drawn valor of 20000 gives 1000 + 2002 =
+                // 3002.
+                return (int)(minimo + valor % rango);
+            }
+        }
+
+        [HttpPost]
+        public ActionResult Respuesta()
+        {
+            // The HttpPost attribute already limits this action to POST, so the else branch is
+            // reached only if that attribute is removed.
+            if (HttpContext.Request.HttpMethod == "POST")
+            {
+                // If the session has expired these values are null; deserializing a null order
+                // then fails before any request to the gateway.
+                var sesion = (string)Session["sesionPay"];
+                string transaction = Request.Form["transactionToken"];
+                var channel = configuracionVisa.channel;
+                var orderjson = (string)Session["_order"];
+                var operacionEnviada = (string)Session["_operacion"];
+
+                var orderData = JsonConvert.DeserializeObject<Order>(orderjson);
+
+                Order orderent = new Order()
+                {
+                    tokenId = transaction,
+                    purchaseNumber = orderData.purchaseNumber,
+                    amount = orderData.amount,
+                    currency = orderData.currency
+                };
+
+                Sponsored sponsored = new Sponsored()
+                {
+                    merchantId = "555555555",
+                    name = "VisaNet Peru",
+                    mcci = "5211",
+                    address = "Lima Peru",
+                    phoneNumber = "99490070"
+                };
+
+                // The operation flag is compared as the exact string "true"; any other stored
+                // value, including null, makes the authorization not countable.
+                var count = operacionEnviada == "true" ? 1 : 0;
+                var valorCaptura = "manual";
+
+                var autoriza = new AuthorizationRequest()
+                {
+                    channel = channel,
+                    captureType = valorCaptura,
+                    countable = count == 1 ? true : false,
+                    order = orderent
+                };
+
+                var jsonvalores = JsonConvert.SerializeObject(autoriza);
+                this.url = "https://" + configuracionVisa.endpointurl + "/api.authorization/v3/authorization/ecommerce/" + configuracionVisa.merchantId;
+                HttpClient client2 = new HttpClient();
+                client2.DefaultRequestHeaders.Add("Authorization", sesion);
+                var content = new StringContent(jsonvalores, Encoding.UTF8, "application/json");
+                var response = client2.PostAsync(this.url, content).Result;
+                var security = response.Content.ReadAsStringAsync().Result;
+                var preData = JsonConvert.DeserializeObject(security);
+
+                // The gateway answer is passed to the caller as a JSON string, whether it reports
+                // success or an error.
+                return Json(security);
+            }
+            else
+            {
+                return HttpNotFound();
+            }
+        }
+
+
+    }
+}

@@ -1,0 +1,14 @@
+using PlataformaOnline.Models;
+using System.Collections.Generic;
+using System.Data.SqlClient;
+
+namespace PlataformaOnline.Interfaces
+{
+    /// <summary>
+    /// Data access for looking up case files.
+    /// </summary>
+    public interface IExpedienteRepository
+    {
+        List<Expediente> ConsultarExpediente(string k, string a, int t);
+    }
+}
