@@ -1,0 +1,1 @@
+-- GESADM: case files and their routing steps.

@@ -1,0 +1,1 @@
+-- GESWEB: procedures catalogue (TUPA).
