@@ -32,7 +32,7 @@ namespace PlataformaOnline.Controllers
             string ofi = string.IsNullOrWhiteSpace(id) ? "" : id;
             string tupa = string.IsNullOrWhiteSpace(oficina) ? "" : oficina;
 
-            List<Tupa> tup = tupaRepository.ConsultarTupa(ofi, oficina);
+            List<Tupa> tup = tupaRepository.ConsultarTupa(ofi, tupa);
             ViewBag.Tupa = tup;
             List<TupaOficina> of = tupaRepository.Oficinas();
             ViewBag.Oficina = of;

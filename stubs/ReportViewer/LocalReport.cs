@@ -37,7 +37,7 @@ namespace Microsoft.Reporting.WebForms
     public class LocalReport
     {
         private const int LineasPorPagina = 64;
-        private const int CaracteresPorLinea = 120;
+        private const int CaracteresPorLinea = 110;
 
         public string ReportPath { get; set; }
 
@@ -67,12 +67,18 @@ namespace Microsoft.Reporting.WebForms
                 var campos = dataSet.Descendants().Where(e => e.Name.LocalName == "DataField").Select(e => e.Value).ToList();
                 foreach (object fila in (origen.Value as IEnumerable) ?? new object[0])
                 {
-                    var valores = campos.Select(c => c + ": " + Convert.ToString(fila.GetType().GetProperty(c)?.GetValue(fila), CultureInfo.InvariantCulture));
-                    string linea = string.Join("  ", valores);
-                    for (int i = 0; i < linea.Length; i += CaracteresPorLinea)
+                    string linea = "";
+                    foreach (string campo in campos)
                     {
-                        lineas.Add(linea.Substring(i, Math.Min(CaracteresPorLinea, linea.Length - i)));
+                        string valor = campo + ": " + Convert.ToString(fila.GetType().GetProperty(campo)?.GetValue(fila), CultureInfo.InvariantCulture);
+                        if (linea.Length > 0 && linea.Length + valor.Length + 2 > CaracteresPorLinea)
+                        {
+                            lineas.Add(linea);
+                            linea = "  ";
+                        }
+                        linea += (linea.Trim().Length > 0 ? "  " : "") + valor;
                     }
+                    lineas.Add(linea);
                 }
             }
             mimeType = "application/pdf";

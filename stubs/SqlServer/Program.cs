@@ -30,7 +30,6 @@ class Conexion
 {
     const byte Tabular = 0x04;
     static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 }; // Latin1_General_CI_AS, code page 1252
-    static readonly Encoding Latin1 = Encoding.Latin1;
 
     readonly TcpClient cliente;
     readonly NetworkStream red;
@@ -228,6 +227,7 @@ class Conexion
         }
         catch (Exception e) when (e is PostgresException || e is ArgumentException || e is InvalidCastException)
         {
+            Console.Error.WriteLine(procedimiento + ": " + e.Message);
             Enviar(Error(50000, e.Message), Done(0xFE, 0x0002, 0));
         }
     }
@@ -409,9 +409,9 @@ class Lector
         switch (tipo.Tipo)
         {
             case 0x26:
-                return bytes.Length switch { 1 => (int)bytes[0], 2 => (short)BitConverter.ToInt16(bytes), 4 => BitConverter.ToInt32(bytes), _ => BitConverter.ToInt64(bytes) };
+                return bytes.Length switch { 1 => (object)(int)bytes[0], 2 => (int)BitConverter.ToInt16(bytes), 4 => BitConverter.ToInt32(bytes), _ => BitConverter.ToInt64(bytes) };
             case 0x68: return bytes[0] != 0;
-            case 0x6D: return bytes.Length == 4 ? BitConverter.ToSingle(bytes) : BitConverter.ToDouble(bytes);
+            case 0x6D: return bytes.Length == 4 ? (double)BitConverter.ToSingle(bytes) : BitConverter.ToDouble(bytes);
             case 0x6A: case 0x6C:
                 var entero = new BigInteger(bytes.AsSpan(1), isUnsigned: true);
                 decimal valor = (decimal)entero / (decimal)Math.Pow(10, tipo.Escala);
