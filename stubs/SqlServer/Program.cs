@@ -296,7 +296,7 @@ class Conexion
                     case "date": case "timestamp without time zone": case "timestamp with time zone":
                         if (v is DBNull) { tds.U8(0); break; }
                         DateTime t = v is DateOnly fecha ? fecha.ToDateTime(TimeOnly.MinValue) : (DateTime)v;
-                        tds.U8(8).I32((t.Date - new DateTime(1900, 1, 1)).Days).U32((uint)(t.TimeOfDay.Ticks / 333333));
+                        tds.U8(8).I32((t.Date - new DateTime(1900, 1, 1)).Days).U32((uint)(t.TimeOfDay.Ticks * 3 / 100000));
                         break;
                     default:
                         if (v is DBNull) { tds.U16(0xFFFF); break; }
@@ -419,7 +419,7 @@ class Lector
             case 0x28: return new DateTime(1, 1, 1).AddDays(bytes[0] | bytes[1] << 8 | bytes[2] << 16);
             case 0x6F:
                 if (bytes.Length == 4) return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(bytes)).AddMinutes(BitConverter.ToUInt16(bytes, 2));
-                return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(bytes)).AddTicks(BitConverter.ToUInt32(bytes, 4) * 333333L);
+                return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(bytes)).AddTicks(BitConverter.ToUInt32(bytes, 4) * 100000L / 3);
             case 0x2A:
                 int dias = bytes[^3] | bytes[^2] << 8 | bytes[^1] << 16;
                 long unidades = 0;

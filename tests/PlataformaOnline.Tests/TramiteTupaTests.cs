@@ -11,6 +11,8 @@ public class TramiteTupaTests
         Assert.Contains("Quispe Mamani, Rosa Elena", r.Texto);
         Assert.Contains("Solicitud de prescripción de deuda tributaria", r.Texto);
         Assert.Equal(3, Sitio.Contar(r.Cuerpo, "paso"));
+        Assert.Contains("<td>10/02/" + Sitio.Anio + " 10:00</td>", r.Texto); // derived
+        Assert.Contains("<td>11/02/" + Sitio.Anio + " 08:45</td>", r.Texto); // received
         Assert.Single(System.Text.RegularExpressions.Regex.Matches(r.Cuerpo, "<td>Pendiente</td>"));
     }
 
