@@ -23,10 +23,7 @@ public class PagoTests
     {
         var sitio = Sitio.Con("rquispe", "clave123");
         string pagina = CestaConPredial(sitio, out string codigo);
-        Sitio.Aprobacion(true);
-        Sitio.Respuesta r;
-        try { r = sitio.PagarEnCheckout(pagina, "/Caja/Pagar"); }
-        finally { Sitio.Aprobacion(false); }
+        var r = sitio.PagarAprobado(pagina, "/Caja/Pagar");
 
         Assert.Contains("<h1>Pago realizado</h1>", r.Texto);
         Assert.Contains("411111******1111", r.Texto);
@@ -44,10 +41,7 @@ public class PagoTests
         var sitio = Sitio.Con("andina", "andina2026");
         sitio.Post("/Caja/Agregar", ("datos", "[{\"CodigoCuenta\":\"203\",\"Accion\":\"Tasa\"}]"));
         string pagina = sitio.Get("/Caja/Caja").Cuerpo;
-        Sitio.Aprobacion(true);
-        Sitio.Respuesta r;
-        try { r = sitio.PagarEnCheckout(pagina, "/Caja/Pagar"); }
-        finally { Sitio.Aprobacion(false); }
+        var r = sitio.PagarAprobado(pagina, "/Caja/Pagar");
 
         Assert.Contains("<h1>Pago de tasas realizado</h1>", r.Texto);
         Assert.Contains("<td>Duplicado de Recibo de Pago</td>", r.Texto);
@@ -75,14 +69,9 @@ public class PagoTests
         var sitio = Sitio.Con("rquispe", "clave123");
         string pagina = CestaConPredial(sitio, out string codigo);
         Sitio.Sql("gesmun", "update caja_apertura set caapci_t_fecape = current_date - 1 where cajusu_n_codigo = 99");
-        Sitio.Aprobacion(true);
         Sitio.Respuesta r;
-        try { r = sitio.PagarEnCheckout(pagina, "/Caja/Pagar"); }
-        finally
-        {
-            Sitio.Aprobacion(false);
-            Sitio.Sql("gesmun", "update caja_apertura set caapci_t_fecape = current_date where cajusu_n_codigo = 99");
-        }
+        try { r = sitio.PagarAprobado(pagina, "/Caja/Pagar"); }
+        finally { Sitio.Sql("gesmun", "update caja_apertura set caapci_t_fecape = current_date where cajusu_n_codigo = 99"); }
 
         Assert.Contains("<h1>Pago no registrado</h1>", r.Texto);
         Assert.True(Pendiente(sitio, codigo));

@@ -58,6 +58,14 @@ public class Sitio
         return Post(accion, ("transactionToken", JsonDocument.Parse(token).RootElement.GetProperty("transactionToken").GetString()));
     }
 
+    /// <summary>Pays through the checkout with the VisaNet stand-in set to approve, and sets it back to deny.</summary>
+    public Respuesta PagarAprobado(string pagina, string accion)
+    {
+        Aprobacion(true);
+        try { return PagarEnCheckout(pagina, accion); }
+        finally { Aprobacion(false); }
+    }
+
     /// <summary>A test's own call that makes the VisaNet stand-in approve (or deny again).</summary>
     public static void Aprobacion(bool aprobar) =>
         new HttpClient().PostAsync(Checkout + "/control/aprobacion", new StringContent(aprobar ? "true" : "false")).Result.EnsureSuccessStatusCode();
