@@ -62,6 +62,10 @@ class Conexion
             }
         }
         catch (Exception e) when (e is EndOfStreamException || e is IOException) { }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine(e); // a request that this stand-in cannot read closes its connection only
+        }
         finally
         {
             pg?.Dispose();
