@@ -14,7 +14,7 @@ namespace PlataformaOnline.Helpers
         public void ValidarSesion()
         {
             HttpContext context = HttpContext.Current;
-            if (context != null && context.Session["Usuario"] == null)
+            if (context.Session["Usuario"] == null)
             {
                 context.Response.Redirect("~/Home/Login", true);
             }

@@ -71,12 +71,19 @@ namespace Microsoft.Reporting.WebForms
                     foreach (string campo in campos)
                     {
                         string valor = campo + ": " + Convert.ToString(fila.GetType().GetProperty(campo)?.GetValue(fila), CultureInfo.InvariantCulture);
-                        if (linea.Length > 0 && linea.Length + valor.Length + 2 > CaracteresPorLinea)
+                        if (linea.Length == 0)
+                        {
+                            linea = valor;
+                        }
+                        else if (linea.Length + 2 + valor.Length > CaracteresPorLinea)
                         {
                             lineas.Add(linea);
-                            linea = "  ";
+                            linea = "  " + valor;
                         }
-                        linea += (linea.Trim().Length > 0 ? "  " : "") + valor;
+                        else
+                        {
+                            linea += "  " + valor;
+                        }
                     }
                     lineas.Add(linea);
                 }

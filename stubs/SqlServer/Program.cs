@@ -180,28 +180,19 @@ class Conexion
             object valor = tipo.Tipo == 0xF3 ? lector.Tabla(tipo) : lector.Valor(tipo);
             if ((estado & 0x02) == 0) // a parameter sent as default is left out
             {
-                parametros.Add((nombre, valor, TipoPostgres(tipo.Tipo, valor)));
+                parametros.Add((nombre, valor, TipoPostgres(tipo.Tipo)));
             }
         }
         Ejecutar(procedimiento, parametros);
     }
 
-    static NpgsqlDbType TipoPostgres(byte tipo, object valor) => tipo switch
+    static NpgsqlDbType TipoPostgres(byte tipo) => tipo switch
     {
         0xF3 => NpgsqlDbType.Json,
         0x28 => NpgsqlDbType.Date,
-        _ => valor switch
-        {
-            int => NpgsqlDbType.Integer,
-            long => NpgsqlDbType.Bigint,
-            short => NpgsqlDbType.Smallint,
-            bool => NpgsqlDbType.Boolean,
-            double => NpgsqlDbType.Double,
-            decimal => NpgsqlDbType.Numeric,
-            DateTime => NpgsqlDbType.Timestamp,
-            byte[] => NpgsqlDbType.Bytea,
-            _ => NpgsqlDbType.Text
-        }
+        0x26 => NpgsqlDbType.Integer,
+        0x6A or 0x6C => NpgsqlDbType.Numeric,
+        _ => NpgsqlDbType.Text
     };
 
     // ---- RPC: run it on PostgreSQL and answer ----
@@ -257,9 +248,7 @@ class Conexion
             switch (columnas[c].tipo)
             {
                 case "integer": case "smallint": tds.U8(0x26).U8(4); break;
-                case "bigint": tds.U8(0x26).U8(8); break;
                 case "boolean": tds.U8(0x68).U8(1); break;
-                case "double precision": case "real": tds.U8(0x6D).U8(8); break;
                 case "numeric":
                     escalas[c] = filas.Select(f => f[c] is decimal d ? d.Scale : 0).DefaultIfEmpty(0).Max();
                     tds.U8(0x6A).U8(17).U8(38).U8((byte)escalas[c]);
@@ -280,14 +269,8 @@ class Conexion
                     case "integer": case "smallint":
                         if (v is DBNull) tds.U8(0); else tds.U8(4).I32(Convert.ToInt32(v));
                         break;
-                    case "bigint":
-                        if (v is DBNull) tds.U8(0); else tds.U8(8).U64((ulong)Convert.ToInt64(v));
-                        break;
                     case "boolean":
                         if (v is DBNull) tds.U8(0); else tds.U8(1).U8((byte)((bool)v ? 1 : 0));
-                        break;
-                    case "double precision": case "real":
-                        if (v is DBNull) tds.U8(0); else tds.U8(8).U64((ulong)BitConverter.DoubleToInt64Bits(Convert.ToDouble(v)));
                         break;
                     case "numeric":
                         if (v is DBNull) { tds.U8(0); break; }
@@ -338,7 +321,7 @@ class Lector
         byte tipo = U8();
         switch (tipo)
         {
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+            case 0x26:
                 return new TipoInfo(tipo, U8(), 0, false);
             case 0x6A: case 0x6C:
                 int largo = U8();
@@ -346,15 +329,10 @@ class Lector
                 return new TipoInfo(tipo, largo, U8(), false);
             case 0x28:
                 return new TipoInfo(tipo, 3, 0, false);
-            case 0x29: case 0x2A: case 0x2B:
-                return new TipoInfo(tipo, 0, U8(), false);
             case 0xA7: case 0xAF: case 0xE7: case 0xEF:
                 int maximo = U16();
                 Bytes(5); // collation
                 return new TipoInfo(tipo, maximo, 0, maximo == 0xFFFF);
-            case 0xA5: case 0xAD:
-                int maximoBinario = U16();
-                return new TipoInfo(tipo, maximoBinario, 0, maximoBinario == 0xFFFF);
             case 0xF3:
                 for (int i = 0; i < 3; i++) Unicode(U8()); // database, schema, type name
                 int cantidad = U16();
@@ -386,8 +364,7 @@ class Lector
             var fila = new Dictionary<string, object>();
             for (int c = 0; c < tipo.Columnas.Count; c++)
             {
-                object v = Valor(tipo.Columnas[c]);
-                fila[(c + 1).ToString()] = v is DateTime t ? t.ToString("s") : v;
+                fila[(c + 1).ToString()] = Valor(tipo.Columnas[c]);
             }
             filas.Add(fila);
         }
@@ -406,32 +383,20 @@ class Lector
         }
         else
         {
-            int largo = tipo.Tipo >= 0xA5 ? U16() : U8();
-            if (largo == 0xFFFF || (largo == 0 && tipo.Tipo < 0xA5)) return null;
+            int largo = tipo.Tipo >= 0xA7 ? U16() : U8();
+            if (largo == 0xFFFF || (largo == 0 && tipo.Tipo < 0xA7)) return null;
             bytes = Bytes(largo);
         }
         switch (tipo.Tipo)
         {
-            case 0x26:
-                return bytes.Length switch { 1 => (object)(int)bytes[0], 2 => (int)BitConverter.ToInt16(bytes), 4 => BitConverter.ToInt32(bytes), _ => BitConverter.ToInt64(bytes) };
-            case 0x68: return bytes[0] != 0;
-            case 0x6D: return bytes.Length == 4 ? (double)BitConverter.ToSingle(bytes) : BitConverter.ToDouble(bytes);
+            case 0x26: return BitConverter.ToInt32(bytes);
             case 0x6A: case 0x6C:
                 var entero = new BigInteger(bytes.AsSpan(1), isUnsigned: true);
                 decimal valor = (decimal)entero / (decimal)Math.Pow(10, tipo.Escala);
                 return bytes[0] == 1 ? valor : -valor;
             case 0x28: return new DateTime(1, 1, 1).AddDays(bytes[0] | bytes[1] << 8 | bytes[2] << 16);
-            case 0x6F:
-                if (bytes.Length == 4) return new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(bytes)).AddMinutes(BitConverter.ToUInt16(bytes, 2));
-                return new DateTime(1900, 1, 1).AddDays(BitConverter.ToInt32(bytes)).AddTicks(BitConverter.ToUInt32(bytes, 4) * 100000L / 3);
-            case 0x2A:
-                int dias = bytes[^3] | bytes[^2] << 8 | bytes[^1] << 16;
-                long unidades = 0;
-                for (int i = bytes.Length - 4; i >= 0; i--) unidades = unidades << 8 | bytes[i];
-                return new DateTime(1, 1, 1).AddDays(dias).AddTicks(unidades * (long)Math.Pow(10, 7 - tipo.Escala));
             case 0xA7: case 0xAF: return Encoding.Latin1.GetString(bytes);
-            case 0xE7: case 0xEF: return Encoding.Unicode.GetString(bytes);
-            default: return bytes;
+            default: return Encoding.Unicode.GetString(bytes); // NVARCHAR, NCHAR
         }
     }
 }

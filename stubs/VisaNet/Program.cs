@@ -26,7 +26,7 @@ var builder = WebApplication.CreateBuilder();
 builder.Logging.ClearProviders();
 builder.WebHost.ConfigureKestrel(k =>
 {
-    k.ListenLocalhost(8443, l => l.UseHttps(X509CertificateLoader.LoadPkcs12(certificado.Export(X509ContentType.Pkcs12), null)));
+    k.ListenLocalhost(8443, l => l.UseHttps(certificado));
     k.ListenLocalhost(8444);
 });
 var app = builder.Build();
