@@ -36,8 +36,8 @@ namespace PlataformaOnline.Controllers
             String Fecha = DateTime.Today.ToString("yyyyMMdd");
             String itribus = "1,2,3,4,5,6,7,8,9,10,11";
             int estado = -1;
-            int AnioIni = Convert.ToInt32(Request.Form["anioIni"]);
-            int AnioFin = Convert.ToInt32(Request.Form["anioFin"]);
+            int AnioIni = 1990;
+            int AnioFin = DateTime.Today.Year;
 
             // Parámetros XD
             #region parámetros

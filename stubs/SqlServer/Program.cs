@@ -1,8 +1,9 @@
 // SQL Server stand-in for PlataformaOnline. It is not SQL Server: it speaks just enough TDS 7.4 for the site's
-// System.Data.SqlClient (prelogin without encryption, LOGIN7, RPC calls of stored procedures, SQL batches) and
+// System.Data.SqlClient (prelogin without encryption, LOGIN7, RPC calls of stored procedures) and
 // hands each stored procedure call to the PostgreSQL function of the same name in the database named by the
 // login's Initial Catalog (in lower case), as `select * from proc(name => value, ...)`. Results go back as
-// COLMETADATA + ROW tokens; a PostgreSQL error goes back as an ERROR token. Credentials are not checked.
+// COLMETADATA + ROW tokens; a PostgreSQL error, and any other message (SQL batch, transaction manager request),
+// goes back as an ERROR token. Credentials are not checked.
 // Usage: SqlServer [port] [PostgreSQL connection string without Database]
 using System.Buffers.Binary;
 using System.Globalization;
@@ -57,7 +58,10 @@ class Conexion
                     case 0x10: Login(datos); break;
                     case 0x03: Rpc(datos); break;
                     case 0x06: Enviar(Done(0xFD, 0x0020, 0)); break;
-                    default: Enviar(Done(0xFD, 0, 0)); break; // SQL batch, transaction manager: nothing to do
+                    default:
+                        Enviar(Error(50000, "This SQL Server stand-in does not run TDS messages of type 0x" + tipo.ToString("X2")),
+                            Done(0xFD, 0x0002, 0));
+                        break;
                 }
             }
         }

@@ -24,6 +24,11 @@ public class CuentaTests
         Assert.Equal(8, Sitio.Contar(r.Cuerpo, "cuenta"));
         Assert.Contains("<h3>IMPUESTO PREDIAL</h3>", r.Texto);
         Assert.DoesNotContain("PENDIENTE", r.Texto);
+
+        // Years left empty: from 1990 to this year, all five years of predial.
+        r = sitio.Post("/Cuenta/GetData", ("anioIni", ""), ("anioFin", ""), ("tributos", "1"), ("estado", "0"));
+        Assert.Equal(20, Sitio.Contar(r.Cuerpo, "cuenta"));
+        Assert.Contains("<h3>IMPUESTO PREDIAL</h3>", r.Texto);
     }
 
     [Fact]
