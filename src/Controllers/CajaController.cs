@@ -219,6 +219,7 @@ namespace PlataformaOnline.Controllers
         public ActionResult Pagar()
         {
             ActionResult result;
+            bool autorizado = false;
             try
             {
                 if (HttpContext.Request.HttpMethod != "POST")
@@ -269,6 +270,7 @@ namespace PlataformaOnline.Controllers
                 dynamic dataPago = JsonConvert.DeserializeObject(accessToken);
                 if (respuestaAutorizacion.IsSuccessStatusCode && dataPago.dataMap != null)
                 {
+                    autorizado = true;
                     string BRAND = dataPago.dataMap.BRAND.ToString();
                     string CARD = dataPago.dataMap.CARD.ToString();
                     ViewBag.CARD = CARD;
@@ -302,6 +304,7 @@ namespace PlataformaOnline.Controllers
                             ViewBag.TipoPago = Session["TipoPago"].ToString();
                             ViewBag.DescripcionProducto = Session["Concepto"].ToString();
                             Session["Cesta"] = null;
+                            Session["_cesta"] = null;
                             Session["TipoPago"] = null;
                             Session["Beneficio"] = null;
                             Session["Concepto"] = null;
@@ -325,9 +328,14 @@ namespace PlataformaOnline.Controllers
                 }
                 result = base.HttpNotFound();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 result = base.HttpNotFound();
+                if (autorizado)
+                {
+                    ViewBag.Error = ex.Message;
+                    result = View("PagoErrorCaja");
+                }
             }
             return result;
         }
@@ -398,8 +406,7 @@ namespace PlataformaOnline.Controllers
                     ViewBag.merchantLogo = configuracionVisa.merchantLogo;
                     ViewBag.merchantName = configuracionVisa.merchantName;
                     ViewBag.formButtonColor = configuracionVisa.formButtonColor;
-                    Random random = new Random();
-                    purchasenumber = random.Next(1000, 9999).ToString();
+                    purchasenumber = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000000).ToString();
                     ViewBag.purchasenumber = purchasenumber;
                     ViewBag.amount = amountPay.ToString();
                     ViewBag.recurrence = configuracionVisa.recurrence;
@@ -419,6 +426,7 @@ namespace PlataformaOnline.Controllers
                         currency = configuracionVisa.currency
                     });
                     Session["_order"] = objOrder;
+                    Session["_cesta"] = ((List<Cesta>)Session["Cesta"]).ToList();
                     Session["_operacion"] = configuracionVisa.operacion;
                     Session["_merchantId"] = merchantId;
                 }catch(System.Net.WebException ex)
@@ -606,7 +614,7 @@ namespace PlataformaOnline.Controllers
             int estado = 0;
             try
             {
-                List<Cesta> cestaCaja = (List<Cesta>)Session["Cesta"];
+                List<Cesta> cestaCaja = (List<Cesta>)Session["_cesta"];
                 var cuentasPorPagar = new List<int>();
                 PagoCaja obj = new PagoCaja();
                 CajaRepository repositoryCa = new CajaRepository();
@@ -766,9 +774,10 @@ namespace PlataformaOnline.Controllers
                 obj.FECHA_PROYECCION = DateTime.Now.ToShortTimeString();
                 estado = repositoryCa.Pagar(obj, dt);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 estado = 0;
+                ViewBag.Error = ex.Message;
             }
             return estado;
         }

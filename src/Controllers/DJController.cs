@@ -4,6 +4,7 @@ using PlataformaOnline.Models;
 using PlataformaOnline.Repositories;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 namespace PlataformaOnline.Controllers
@@ -26,7 +27,7 @@ namespace PlataformaOnline.Controllers
             int iUsuario = Convert.ToInt32(Session["Usuario"]);
 
             ViewBag.DJ = _djRepo.ObtenerHojaResu(iUsuario);
-            List<PredioUnico> _predios = _djRepo.ObtenerPUHR(ViewBag.DJ[0].HORE_P_inCODHOJ);
+            List<PredioUnico> _predios = ViewBag.DJ.Count > 0 ? _djRepo.ObtenerPUHR(ViewBag.DJ[0].HORE_P_inCODHOJ) : new List<PredioUnico>();
             ViewBag.HR = _predios;          
             return View();
         }
@@ -38,7 +39,7 @@ namespace PlataformaOnline.Controllers
         {
             var _djRepo = new DJRepository();
             int iUsuario = Convert.ToInt32(Session["Usuario"]);
-            if (_djRepo.ObtenerHojaResu(iUsuario)[0].HORE_P_inCODHOJ == id)
+            if (_djRepo.ObtenerHojaResu(iUsuario).FirstOrDefault()?.HORE_P_inCODHOJ == id)
             {
                 List<PredioUnico> _predios = _djRepo.ObtenerPUHR(id);
                 byte[] _bytes = null;

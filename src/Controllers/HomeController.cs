@@ -91,7 +91,7 @@ namespace PlataformaOnline.Controllers
             }
             catch (Exception)
             {
-                ModelState.AddModelError("", "La información de inicio de sesión es incorrecta.");
+                ModelState.AddModelError("", "No se pudo validar el inicio de sesión; inténtelo más tarde.");
             }
             //se muestra el form
             return View(Login);

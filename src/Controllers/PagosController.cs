@@ -107,7 +107,7 @@ namespace PlataformaOnline.Controllers
                     // The purchase number shown on the button and the one stored in the session
                     // order are the same value; changing one without the other makes the
                     // authorization refer to a different purchase.
-                    purchasenumber = SiguienteEntero(1000, 9999).ToString();
+                    purchasenumber = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000000).ToString();
 
                     ViewBag.purchasenumber = purchasenumber;
                     ViewBag.amount = amountPay.ToString();
@@ -179,13 +179,17 @@ namespace PlataformaOnline.Controllers
             // reached only if that attribute is removed.
             if (HttpContext.Request.HttpMethod == "POST")
             {
-                // If the session has expired these values are null; deserializing a null order
-                // then fails before any request to the gateway.
+                // If the session has expired, or no payment page was opened, these values are null
+                // and there is no order to authorize.
                 var sesion = (string)Session["sesionPay"];
                 string transaction = Request.Form["transactionToken"];
                 var channel = configuracionVisa.channel;
                 var orderjson = (string)Session["_order"];
                 var operacionEnviada = (string)Session["_operacion"];
+                if (orderjson == null)
+                {
+                    return HttpNotFound();
+                }
 
                 var orderData = JsonConvert.DeserializeObject<Order>(orderjson);
 

@@ -39,7 +39,7 @@ namespace PlataformaOnline.Controllers
             {
                 int idUsuario = int.Parse(Session["Usuario"].ToString());
                 CajaRepository _repo = new CajaRepository();
-                List<CuentaPagada> datosDetalle = _repo.ReporteCaja(idPago);
+                List<CuentaPagada> datosDetalle = _repo.ReporteCaja(idPago).Where(w => w.CONTRI_N_CONSIS == idUsuario).ToList();
                 ViewBag.CodigoContribuyente = idUsuario;
                 ViewBag.DatosDetalle = datosDetalle;
                 ViewBag.Descuento = datosDetalle.Sum(s => s.CUEDET_D_DESCUE);

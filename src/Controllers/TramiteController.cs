@@ -64,7 +64,7 @@ namespace PlataformaOnline.Controllers
         {
             var _djRepo = new DJRepository();
             int iUsuario = Convert.ToInt32(Session["Usuario"]);
-            if (_djRepo.ObtenerHojaResu(iUsuario)[0].HORE_P_inCODHOJ == id)
+            if (_djRepo.ObtenerHojaResu(iUsuario).FirstOrDefault()?.HORE_P_inCODHOJ == id)
             {
                 List<PredioUnico> _predios = _djRepo.ObtenerPUHR(id);
                 byte[] _bytes = null;

@@ -16,6 +16,7 @@ namespace PlataformaOnline.Repositories
         {
             string proc = "PROC_TRAN_REALIZAR_PAGO_WEB";
             SqlCommand command = DB.GetCommand(proc, System.Data.CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = command.Connection;
             command.CommandTimeout = 300;
             command.Parameters.Clear();
 
@@ -47,6 +48,7 @@ namespace PlataformaOnline.Repositories
             List<Caja> Lista = new List<Caja>();
             string proc = "PROC_TG_CAJA_APERTURA_CIERRE_LISTAR_X_CAJAUSUARIO";
             SqlCommand command = DB.GetCommand(proc, System.Data.CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = command.Connection;
             DB.AddParameter(command, "@CAJUSU_N_CODIGO", Usuario, System.Data.SqlDbType.Int);
             DB.AddParameter(command, "@DESDE", Fecha, System.Data.SqlDbType.Date);
             DB.AddParameter(command, "@HASTA", Fecha, System.Data.SqlDbType.Date);
@@ -74,6 +76,7 @@ namespace PlataformaOnline.Repositories
             string proc = "PROC_EXEC_VALIDAR_PAGO_BENEFICIO";
 
             SqlCommand command = DB.GetCommand(proc, System.Data.CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = command.Connection;
             command.CommandTimeout = 300;
             command.Parameters.Clear();
             DB.AddParameter(command, "@CONTRI_N_CONSIS", Usuario, System.Data.SqlDbType.Int);
@@ -89,6 +92,7 @@ namespace PlataformaOnline.Repositories
             List<CuentaPagada> Lista = new List<CuentaPagada>();
             string proc = "PROC_RPT_PAGO_CAJA";
             SqlCommand command = DB.GetCommand(proc, System.Data.CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = command.Connection;
             DB.AddParameter(command, "@PAGO_N_CODIGO", CodigoPago, System.Data.SqlDbType.Int);
             SqlDataReader dr = command.ExecuteReader();
             if (dr.HasRows)

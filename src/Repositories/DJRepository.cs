@@ -21,9 +21,9 @@ namespace PlataformaOnline.Repositories
             List<HojaResu> Lista = new List<HojaResu>();
             string sql = "ST_OBTENER_DJ";
             // Each call builds its command on the shared DatabaseRepository for the "GESMUN"
-            // database. The reader is not closed here, so CloseConnection below is the only
-            // cleanup step.
+            // database. The connection is released when the method ends, also when it throws.
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = cmd.Connection;
             DB.AddParameter(cmd, "@icod_per", cod_per, SqlDbType.Int, "");
             // The reader stays open while rows are mapped, so the connection stays busy until
             // CloseConnection runs.
@@ -58,8 +58,6 @@ namespace PlataformaOnline.Repositories
                 }
             }
 
-            // If an exception is thrown while mapping, this line is skipped and the connection
-            // stays open.
             DB.CloseConnection();
 
             return Lista;
@@ -75,6 +73,7 @@ namespace PlataformaOnline.Repositories
             List<PredioUnico> Lista = new List<PredioUnico>();
             string sql = "s_s_M_PRED_UNIC_PUXHR";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = cmd.Connection;
             DB.AddParameter(cmd, "@iHORE_P_inCODHOJ", cod_hojaresu, SqlDbType.Int, "");
             SqlDataReader dr = cmd.ExecuteReader();
 
@@ -216,8 +215,6 @@ namespace PlataformaOnline.Repositories
                 }
             }
 
-            // This is reached only when every row mapped without error; the connection stays open
-            // otherwise.
             DB.CloseConnection();
 
             return Lista;

@@ -28,6 +28,7 @@ namespace PlataformaOnline.Repositories
                 {
                     conn.Dispose();
                 }
+                throw;
 
             }
             return conn;

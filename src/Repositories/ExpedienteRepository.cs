@@ -16,6 +16,7 @@ namespace PlataformaOnline.Repositories
             List<Expediente> _lista = new List<Expediente>();
             string sql = "USP_SEL_HOJA_RUTA_API";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESADM");
+            using SqlConnection conexion = cmd.Connection;
 
             DB.AddParameter(cmd, "@EXPEDIENTE", _expediente, SqlDbType.VarChar, "");
             DB.AddParameter(cmd, "@Anio", _año, SqlDbType.Int, "");
@@ -56,7 +57,6 @@ namespace PlataformaOnline.Repositories
                     _lista.Add(obj);
                 }
             }
-            // An exception while mapping skips this line and leaves the connection open.
             DB.CloseConnection();
             return _lista;
         }

@@ -10,8 +10,8 @@ namespace PlataformaOnline.Repositories
     {
         protected DatabaseRepository DB = new DatabaseRepository();
         /// <summary>
-        /// The caller owns the returned reader and the connection behind it. This method never
-        /// calls CloseConnection, so the caller must read the rows and release the reader.
+        /// The caller owns the returned reader and the connection behind it: releasing the reader
+        /// closes the connection.
         /// </summary>
         public SqlDataReader IsValid(string _username, string _password)
         {
@@ -19,7 +19,7 @@ namespace PlataformaOnline.Repositories
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESMUN");
             DB.AddParameter(cmd, "@USUARIO", _username, SqlDbType.VarChar, "");
             DB.AddParameter(cmd, "@CLAVE", _password, SqlDbType.VarChar, "");
-            return cmd.ExecuteReader();
+            return cmd.ExecuteReader(CommandBehavior.CloseConnection);
         }
     }
 }

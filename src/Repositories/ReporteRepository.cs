@@ -21,6 +21,7 @@ namespace PlataformaOnline.Repositories
             List<ReciboCaja> _lista = new List<ReciboCaja>();
             string sql = "PROC_CONSULTAR_RECIBO_CAJA_CONTRIBUYENTE_WEB";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = cmd.Connection;
             DB.AddParameter(cmd, "@CONTRI_N_CONSIS", CodigoContribuyente, SqlDbType.Int, "");
             SqlDataReader dr = cmd.ExecuteReader();
             if (dr.HasRows)
@@ -49,7 +50,6 @@ namespace PlataformaOnline.Repositories
                     _lista.Add(_recibo);
                 }
             }
-            // An exception while mapping skips this line and leaves the connection open.
             DB.CloseConnection();
             return _lista;
         }

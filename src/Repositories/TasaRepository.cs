@@ -16,6 +16,7 @@ namespace PlataformaOnline.Repositories
             List<Tasa> _lista = new List<Tasa>();
             string sql = "PROC_TG_TASA_LISTAR";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESMUN");
+            using SqlConnection conexion = cmd.Connection;
             // The command comes from GetCommand, so this clear only matters if that command
             // already carries parameters. All three filters are added fresh afterwards.
             cmd.Parameters.Clear();

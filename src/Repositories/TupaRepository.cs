@@ -20,6 +20,7 @@ namespace PlataformaOnline.Repositories
             List<Tupa> _lista = new List<Tupa>();
             string sql = "PROC_WEB_CONSULTA_TUPA";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESWEB");
+            using SqlConnection conexion = cmd.Connection;
             DB.AddParameter(cmd, "@TUPA", _tupa, SqlDbType.VarChar, "");
             DB.AddParameter(cmd, "@AREA", _area, SqlDbType.VarChar, "");
             SqlDataReader dr = cmd.ExecuteReader();
@@ -53,6 +54,7 @@ namespace PlataformaOnline.Repositories
             List<Tupa> _lista = new List<Tupa>();
             string sql = "PROC_WEB_CONSULTA_TUPA_DETALLE";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESWEB");
+            using SqlConnection conexion = cmd.Connection;
             // The integer code is sent as VarChar, so the conversion to text happens before it
             // reaches the procedure.
             DB.AddParameter(cmd, "@CODIGO", Codigo, SqlDbType.VarChar, "");
@@ -92,6 +94,7 @@ namespace PlataformaOnline.Repositories
             List<TupaOficina> _lista = new List<TupaOficina>();
             string sql = "PROC_WEB_CONSULTA_AREA";
             SqlCommand cmd = DB.GetCommand(sql, CommandType.StoredProcedure, "GESWEB");
+            using SqlConnection conexion = cmd.Connection;
             SqlDataReader dr = cmd.ExecuteReader();
             if (dr.HasRows)
             {

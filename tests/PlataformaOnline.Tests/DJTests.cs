@@ -34,4 +34,20 @@ public class DJTests
         Assert.Equal(HttpStatusCode.Redirect, r.Estado);
         Assert.Equal("/DJ", r.Destino);
     }
+
+    [Fact]
+    public void ATaxpayerWithoutSheets_SeesNone_AndGetsNoSummarySheet()
+    {
+        var sitio = Sitio.Con("jhuaman", "coactivo1");
+        Sitio.Sql("gesmun", "update hoja_resumen set pers_p_incodper = 1001 where hore_p_incodhoj = 3004");
+        try
+        {
+            var r = sitio.Get("/DJ/Index");
+            Assert.Equal(HttpStatusCode.OK, r.Estado);
+            Assert.Contains("No tiene declaraciones juradas registradas.", r.Texto);
+            Assert.Equal("/DJ", sitio.Get("/DJ/HR/3004").Destino);
+            Assert.Equal("/DJ", sitio.Get("/Tramite/HR/3004").Destino);
+        }
+        finally { Sitio.Sql("gesmun", "update hoja_resumen set pers_p_incodper = 1003 where hore_p_incodhoj = 3004"); }
+    }
 }

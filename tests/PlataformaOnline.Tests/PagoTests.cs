@@ -36,6 +36,34 @@ public class PagoTests
     }
 
     [Fact]
+    public void PayingAfterTheBasketChanged_RecordsOnlyWhatThePaymentPageCharged()
+    {
+        var sitio = Sitio.Con("rquispe", "clave123");
+        string pagina = CestaConPredial(sitio, out string codigo);
+        string otra = sitio.Json("/Caja/GetPredial", ("tributos", "1"))[0].GetProperty("CUENTA_T_CODIGO").GetString();
+        sitio.Post("/Caja/Agregar", ("datos", JsonSerializer.Serialize(new[] { new { CodigoCuenta = otra, Accion = "Cuenta" } })));
+        var r = sitio.PagarAprobado(pagina, "/Caja/Pagar");
+
+        Assert.Equal(1, Sitio.Contar(r.Cuerpo, "linea"));
+        Assert.False(Pendiente(sitio, codigo));
+        Assert.True(Pendiente(sitio, otra));
+    }
+
+    [Fact]
+    public void AFailureAfterTheCardWasAuthorized_SaysSo()
+    {
+        var sitio = Sitio.Con("rquispe", "clave123");
+        string pagina = CestaConPredial(sitio, out string codigo);
+        Sitio.Sql("gesmun", "alter function proc_rpt_pago_caja(integer) rename to proc_rpt_pago_caja_fuera");
+        Sitio.Respuesta r;
+        try { r = sitio.PagarAprobado(pagina, "/Caja/Pagar"); }
+        finally { Sitio.Sql("gesmun", "alter function proc_rpt_pago_caja_fuera(integer) rename to proc_rpt_pago_caja"); }
+
+        Assert.Equal(HttpStatusCode.OK, r.Estado);
+        Assert.Contains("Su pago con tarjeta fue autorizado, pero ocurrió un error", r.Texto);
+    }
+
+    [Fact]
     public void PayingAFee_WithApproval_ShowsTheFeeReceipt()
     {
         var sitio = Sitio.Con("andina", "andina2026");

@@ -23,8 +23,9 @@ public class ReportesTests
     }
 
     [Fact]
-    public void Recibo_OfAnUnknownPayment_IsNotFound()
+    public void Recibo_OfAnUnknownPaymentOrAnotherTaxpayers_IsNotFound()
     {
         Assert.Equal(HttpStatusCode.NotFound, Sitio.Con("rquispe", "clave123").Get("/Reportes/Recibo?idPago=999999").Estado);
+        Assert.Equal(HttpStatusCode.NotFound, Sitio.Con("andina", "andina2026").Get("/Reportes/Recibo?idPago=1").Estado);
     }
 }
