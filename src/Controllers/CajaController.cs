@@ -406,7 +406,7 @@ namespace PlataformaOnline.Controllers
                     ViewBag.merchantLogo = configuracionVisa.merchantLogo;
                     ViewBag.merchantName = configuracionVisa.merchantName;
                     ViewBag.formButtonColor = configuracionVisa.formButtonColor;
-                    purchasenumber = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000000).ToString();
+                    purchasenumber = _global.NumeroCompra();
                     ViewBag.purchasenumber = purchasenumber;
                     ViewBag.amount = amountPay.ToString();
                     ViewBag.recurrence = configuracionVisa.recurrence;

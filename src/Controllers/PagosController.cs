@@ -4,7 +4,6 @@ using PlataformaOnline.ModelsVisa;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Security.Cryptography;
 using System.Text;
 using System.Web.Mvc;
 
@@ -107,7 +106,7 @@ namespace PlataformaOnline.Controllers
                     // The purchase number shown on the button and the one stored in the session
                     // order are the same value; changing one without the other makes the
                     // authorization refer to a different purchase.
-                    purchasenumber = (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000000).ToString();
+                    purchasenumber = _global.NumeroCompra();
 
                     ViewBag.purchasenumber = purchasenumber;
                     ViewBag.amount = amountPay.ToString();
@@ -143,32 +142,6 @@ namespace PlataformaOnline.Controllers
             catch (System.Net.WebException webError)
             {
                 security = webError.Message.ToString();
-            }
-        }
-
-        /// <summary>
-        /// Draws a uniform integer from a cryptographic generator. minimo must be below maximo;
-        /// with equal bounds rango is zero and the modulo throws.
-        /// </summary>
-        private static int SiguienteEntero(int minimo, int maximo)
-        {
-            uint rango = (uint)(maximo - minimo);
-            // Values at or above limite are rejected so every residue modulo rango occurs equally
-            // often; without this loop the low results would be slightly favoured.
-            uint limite = uint.MaxValue - (uint.MaxValue % rango);
-            byte[] buffer = new byte[4];
-            using (var rng = new RNGCryptoServiceProvider())
-            {
-                uint valor;
-                do
-                {
-                    rng.GetBytes(buffer);
-                    valor = BitConverter.ToUInt32(buffer, 0);
-                } while (valor >= limite);
-                // The result lies in [minimo, maximo), so maximo itself is never returned. With
-                // 1000 and 9999, rango is 8999 and a drawn valor of 20000 gives 1000 + 2002 =
-                // 3002.
-                return (int)(minimo + valor % rango);
             }
         }
 

@@ -38,6 +38,14 @@ namespace PlataformaOnline.Helpers
         }
 
         /// <summary>
+        /// Número de compra para la pasarela: los milisegundos desde 1970 en 12 dígitos, que no se repiten.
+        /// </summary>
+        public string NumeroCompra()
+        {
+            return (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() % 1000000000000).ToString();
+        }
+
+        /// <summary>
         /// Genera el PDF del reporte .rdlc con los datos dados como su DataSet.
         /// </summary>
         public void GenerarPdf(string dataSet, object data, string reportPath, out byte[] bytes, out string mimeType)
