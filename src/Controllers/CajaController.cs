@@ -148,6 +148,7 @@ namespace PlataformaOnline.Controllers
                 if (g.Accion == "Cuenta")
                 {
                     var o = GenerarCuenta(null, null, null, Amnistia, "0", g.CodigoCuenta);
+                    if (!o.Any()) return Content("<script>alert('Una de las deudas o tasas seleccionadas ya no está pendiente; actualice la página.')</script>");
                     Session["TipoPago"] = 0;
                     Session["Beneficio"] = "";
                     Session["Concepto"] = "PAGO DE " + o.FirstOrDefault().TRIMUN_T_NOMTRI.ToUpper();
@@ -159,6 +160,7 @@ namespace PlataformaOnline.Controllers
                 else if (g.Accion == "Arbitrio")
                 {
                     var o = GenerarCuenta(null, null, null, Amnistia, "0", g.CodigoCuenta);
+                    if (!o.Any()) return Content("<script>alert('Una de las deudas o tasas seleccionadas ya no está pendiente; actualice la página.')</script>");
                     Session["TipoPago"] = 0;
                     Session["Beneficio"] = "";
                     Session["Concepto"] = "PAGO DE ARBITRIOS";
@@ -170,6 +172,7 @@ namespace PlataformaOnline.Controllers
                 else if (g.Accion == "ProntoPago")
                 {
                     var o = GenerarCuenta(null, null, null, "0", "1", g.CodigoCuenta);
+                    if (!o.Any()) return Content("<script>alert('Una de las deudas o tasas seleccionadas ya no está pendiente; actualice la página.')</script>");
                     Session["TipoPago"] = 0;
                     Session["Beneficio"] = "ProntoPago";
                     Session["Concepto"] = "PRONTO PAGO - ARBITRIOS";
@@ -181,6 +184,7 @@ namespace PlataformaOnline.Controllers
                 else
                 {
                     var o = GenerarTasa(null, int.Parse(g.CodigoCuenta));
+                    if (!o.Any()) return Content("<script>alert('Una de las deudas o tasas seleccionadas ya no está pendiente; actualice la página.')</script>");
                     Session["TipoPago"] = 1;
                     Session["Beneficio"] = "";
                     Session["Concepto"] = "PAGO DE TASAS";

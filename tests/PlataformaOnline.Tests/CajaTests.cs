@@ -65,6 +65,8 @@ public class CajaTests
         Assert.Contains("Agregado correctamente", sitio.Post("/Caja/Agregar", ("datos", datos)).Cuerpo);
         Assert.Contains("No es posible agregar un tipo de cuenta diferente",
             sitio.Post("/Caja/Agregar", ("datos", "[{\"CodigoCuenta\":\"201\",\"Accion\":\"Tasa\"}]")).Cuerpo);
+        Assert.Contains("ya no está pendiente", // account 1, the predial of 2022, was paid
+            sitio.Post("/Caja/Agregar", ("datos", "[{\"CodigoCuenta\":\"1\",\"Accion\":\"Arbitrio\"}]")).Cuerpo);
 
         var caja = sitio.Get("/Caja/Caja").Texto;
         Assert.Equal(1, Sitio.Contar(caja, "item"));
