@@ -26,12 +26,12 @@ namespace PlataformaOnline.Controllers
         [HttpPost]
         public ActionResult GetData()
         {
-            var _exedientes = new ExpedienteRepository();
+            var _expedientes = new ExpedienteRepository();
             var tipodoc = Request.Form["tipodoc"] == null || Request.Form["tipodoc"] == "" ? "1" : Request.Form["tipodoc"].ToString();
             var anio = Request.Form["anio"] == null || Request.Form["anio"] == "" ? DateTime.Now.Year.ToString() : Request.Form["anio"].ToString();
             var expediente = Request.Form["expediente"] == null || Request.Form["expediente"] == "" ? "" : Request.Form["expediente"].ToString();
 
-            List<Expediente> _lexpediente = _exedientes.ConsultarExpediente(expediente, anio, int.Parse(tipodoc));
+            List<Expediente> _lexpediente = _expedientes.ConsultarExpediente(expediente, anio, int.Parse(tipodoc));
 
             ViewBag.Expedientes = _lexpediente;
 

@@ -27,12 +27,12 @@ namespace PlataformaOnline.Controllers
            
             ViewBag.Tupa = new List<Tupa>();
 
-            // A blank or missing office id becomes an empty string, so the repository always
-            // receives a non-null office filter.
-            string ofi = string.IsNullOrWhiteSpace(id) ? "" : id;
-            string tupa = string.IsNullOrWhiteSpace(oficina) ? "" : oficina;
+            // A blank or missing text or office filter becomes an empty string, so the repository
+            // always receives non-null filters.
+            string tupa = string.IsNullOrWhiteSpace(id) ? "" : id;
+            string ofi = string.IsNullOrWhiteSpace(oficina) ? "" : oficina;
 
-            List<Tupa> tup = tupaRepository.ConsultarTupa(ofi, tupa);
+            List<Tupa> tup = tupaRepository.ConsultarTupa(tupa, ofi);
             ViewBag.Tupa = tup;
             List<TupaOficina> of = tupaRepository.Oficinas();
             ViewBag.Oficina = of;

@@ -9,6 +9,6 @@ namespace PlataformaOnline.Interfaces
     /// </summary>
     public interface IExpedienteRepository
     {
-        List<Expediente> ConsultarExpediente(string k, string a, int t);
+        List<Expediente> ConsultarExpediente(string _expediente, string _año, int _tipo);
     }
 }

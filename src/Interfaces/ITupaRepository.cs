@@ -9,8 +9,8 @@ namespace PlataformaOnline.Interfaces
     /// </summary>
     public interface ITupaRepository
     {
-        List<Tupa> ConsultarTupa(string m, string o);
-        List<Tupa> ConsultarTupaDetalle(int m);
+        List<Tupa> ConsultarTupa(string _tupa, string _area);
+        List<Tupa> ConsultarTupaDetalle(int Codigo);
 
         List<TupaOficina> Oficinas();
     }
