@@ -7,7 +7,7 @@ namespace Entidad
         public string ACCION { get; set; }
         public int CONTRI_N_CONSIS { get; set; }
         public int CAJUSU_N_CODIGO { get; set; }
-        public Nullable<int> CAAPCI_N_CODIGO { get; set; }
+        public int? CAAPCI_N_CODIGO { get; set; }
         public int PAGTIP_N_CODIGO { get; set; }
         public int ENTBAN_N_CODIGO { get; set; }
         public int PAGTAR_N_CODIGO { get; set; }

@@ -8,7 +8,7 @@ namespace PlataformaOnline.Models
         /// <summary>
         /// CAAPCI_N_CODIGO is nullable; CAJUSU_N_CODIGO is not.
         /// </summary>
-        public Nullable<int> CAAPCI_N_CODIGO { get; set; } ///** Int
+        public int? CAAPCI_N_CODIGO { get; set; } ///** Int
         public int CAJUSU_N_CODIGO { get; set; } //**Int
 
         public string CAAPCI_F_ACTIVO { get; set; }

@@ -33,13 +33,13 @@ namespace PlataformaOnline.Repositories
                 {
                     Tasa t = new Tasa()
                     {
-                        TASA_N_CODIGO = Convert.ToInt32((dr["TASA_N_CODIGO"] as int?).GetValueOrDefault()),
-                        ANOFIS_N_CODIGO = Convert.ToInt32((dr["ANOFIS_N_CODIGO"] as int?).GetValueOrDefault()),
-                        PROCES_N_CODIGO = Convert.ToInt32((dr["PROCES_N_CODIGO"] as int?).GetValueOrDefault()),
-                        CLAPRE_N_CODIGO = Convert.ToInt32((dr["CLAPRE_N_CODIGO"] as int?).GetValueOrDefault()),
+                        TASA_N_CODIGO = (dr["TASA_N_CODIGO"] as int?).GetValueOrDefault(),
+                        ANOFIS_N_CODIGO = (dr["ANOFIS_N_CODIGO"] as int?).GetValueOrDefault(),
+                        PROCES_N_CODIGO = (dr["PROCES_N_CODIGO"] as int?).GetValueOrDefault(),
+                        CLAPRE_N_CODIGO = (dr["CLAPRE_N_CODIGO"] as int?).GetValueOrDefault(),
                         TASA_T_DESTAS = Convert.ToString(dr["TASA_T_DESTAS"]),
                         TASA_D_VALTAS = Convert.ToDecimal(dr["TASA_D_VALTAS"]),
-                        TASA_F_ACTIVO = Convert.ToInt32((dr["TASA_F_ACTIVO"] as int?).GetValueOrDefault())
+                        TASA_F_ACTIVO = (dr["TASA_F_ACTIVO"] as int?).GetValueOrDefault()
                     };
 
                     _lista.Add(t);
