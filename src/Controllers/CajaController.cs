@@ -117,8 +117,7 @@ namespace PlataformaOnline.Controllers
             List<Cesta> Comparar = new List<Cesta>();
             string Amnistia = WebConfigurationManager.AppSettings["Amnistia"].ToString();
             string ProntoPago = WebConfigurationManager.AppSettings["ProntoPago"].ToString();
-            var a = JsonConvert.DeserializeObject<List<Cesta>>(datos.ToString());
-            Cesta = a ?? new List<Cesta>();
+            Cesta = JsonConvert.DeserializeObject<List<Cesta>>(datos) ?? new List<Cesta>();
 
             if (Session["Cesta"] != null)
             {
@@ -205,8 +204,7 @@ namespace PlataformaOnline.Controllers
             var datos = Request.Form["datos"];
             List<Cesta> Cesta = new List<Cesta>();
             List<Cesta> Original = new List<Cesta>();
-            var a = JsonConvert.DeserializeObject<List<Cesta>>(datos.ToString());
-            Cesta = a ?? new List<Cesta>();
+            Cesta = JsonConvert.DeserializeObject<List<Cesta>>(datos) ?? new List<Cesta>();
             var cuentasPorEliminar = Cesta.Select(s => s.CodigoCuenta).ToList();
 
             if (Session["Cesta"] != null)
@@ -222,14 +220,12 @@ namespace PlataformaOnline.Controllers
         [HttpPost]
         public ActionResult Pagar()
         {
-            ActionResult result;
             bool autorizado = false;
             try
             {
                 if (HttpContext.Request.HttpMethod != "POST")
                 {
-                    result = base.HttpNotFound();
-                    return result;
+                    return HttpNotFound();
                 }
                 string Amnistia = WebConfigurationManager.AppSettings["Amnistia"].ToString();
                 var Jwt = (string)Session["sesionPay"];
@@ -257,21 +253,19 @@ namespace PlataformaOnline.Controllers
                 {
                     channel = channel,
                     captureType = "manual",
-                    countable = operacion == "true" ? true : false,
+                    countable = operacion == "true",
                     order = objOrder
                 });
 
                 url = "https://" + configuracionVisa.endpointurl + "/api.authorization/v3/authorization/ecommerce/" + _merchantIdtemp;
-                var accessToken = "";
-
                 HttpClient clientWS = new System.Net.Http.HttpClient();
                 clientWS.DefaultRequestHeaders.Add("Authorization", Jwt);
 
                 StringContent content = new StringContent(RequestJson, Encoding.UTF8, "application/json");
                 HttpResponseMessage respuestaAutorizacion = clientWS.PostAsync(url, content).Result;
-                accessToken = respuestaAutorizacion.Content.ReadAsStringAsync().Result;
+                var jsonString = respuestaAutorizacion.Content.ReadAsStringAsync().Result;
 
-                dynamic dataPago = JsonConvert.DeserializeObject(accessToken);
+                dynamic dataPago = JsonConvert.DeserializeObject(jsonString);
                 if (respuestaAutorizacion.IsSuccessStatusCode && dataPago.dataMap != null)
                 {
                     autorizado = true;
@@ -315,14 +309,11 @@ namespace PlataformaOnline.Controllers
                             Session["merchantIdTemp"] = null;
                             if (ViewBag.TipoPago == "1")
                             {
-                                result = View("PagoExitosoTasa");
-                                return result;
+                                return View("PagoExitosoTasa");
                             }
-                            result = View("PagoExitoso");
-                            return result;
+                            return View("PagoExitoso");
                         }
-                        result = View("PagoErrorCaja");
-                        return result;
+                        return View("PagoErrorCaja");
                     }
                 }
                 if (dataPago["data"] != null)
@@ -330,18 +321,17 @@ namespace PlataformaOnline.Controllers
                     ViewBag.ACTION_DESCRIPTION = dataPago["data"]["ACTION_DESCRIPTION"].ToString();
                     return View();
                 }
-                result = base.HttpNotFound();
+                return HttpNotFound();
             }
             catch (Exception ex)
             {
-                result = base.HttpNotFound();
                 if (autorizado)
                 {
                     ViewBag.Error = ex.Message;
-                    result = View("PagoErrorCaja");
+                    return View("PagoErrorCaja");
                 }
+                return HttpNotFound();
             }
-            return result;
         }
 
         private void GenerarBoton(double monto = 0.00, string accion = "Cuenta")
@@ -384,7 +374,7 @@ namespace PlataformaOnline.Controllers
                 objAntifraud.clientIp = localIP;
                 objAntifraud.merchantDefineData = objMerchantDefineData;
 
-                var Request = JsonConvert.SerializeObject(new SesionTokenRequest
+                var RequestJson = JsonConvert.SerializeObject(new SesionTokenRequest
                 {
                     channel = configuracionVisa.channel,
                     amount = amountPay,
@@ -395,7 +385,7 @@ namespace PlataformaOnline.Controllers
                 HttpClient clientWSPost = new System.Net.Http.HttpClient();
                 clientWSPost.DefaultRequestHeaders.Add("Authorization", accessToken);
 
-                StringContent content = new StringContent(Request, Encoding.UTF8, "application/json");
+                StringContent content = new StringContent(RequestJson, Encoding.UTF8, "application/json");
                 jsonString = clientWSPost.PostAsync(url, content).Result.Content.ReadAsStringAsync().Result;
                 try
                 {
@@ -487,7 +477,7 @@ namespace PlataformaOnline.Controllers
             List<string> iCodigo = null;
             if (CodigoCuenta != null)
             {
-                iCodigo = CodigoCuenta.Split(',').Select(Convert.ToString).ToList();
+                iCodigo = CodigoCuenta.Split(',').ToList();
             }
             var listcuentas = repositoryCuenta.ObtenerCuentaCaja(CodigoContribuyente, FechaConsulta, AnioInicio, AnioFinal, Amnistia, ProntoPago).Where(a => a.CUEEST_N_CODIGO == estado && iTributos.Contains(a.TRIMUN_N_CODIGO ?? 0)).ToList();
             if (CodigoCuenta != null)
@@ -731,7 +721,7 @@ namespace PlataformaOnline.Controllers
                         }
                     }
                 }
-                var codigoCaja = repositoryCa.ConsultarCodigoApertura(configuracionVisa.CodigoUsuario, DateTime.Now.Date).Select(a => a).FirstOrDefault();
+                var codigoCaja = repositoryCa.ConsultarCodigoApertura(configuracionVisa.CodigoUsuario, DateTime.Now.Date).FirstOrDefault();
                 if (codigoCaja == null)
                 {
                     return 0;

@@ -86,7 +86,7 @@ namespace PlataformaOnline.Controllers
             //VIEWBAG
 
             List<int> iTributos = itribus.Split(',').Select(int.Parse).ToList();
-            ViewBag.Cuentas = ((List<Cuenta>)Session["Datos"]).Where(a => (estado == -1 || a.CUESIT_N_CODIGO == estado) && iTributos.Contains(a.TRIMUN_N_CODIGO ?? -1) && (a.ANOFIS_N_CODIGO >= AnioIni) && (a.ANOFIS_N_CODIGO <= AnioFin)); ;
+            ViewBag.Cuentas = ((List<Cuenta>)Session["Datos"]).Where(a => (estado == -1 || a.CUESIT_N_CODIGO == estado) && iTributos.Contains(a.TRIMUN_N_CODIGO ?? -1) && (a.ANOFIS_N_CODIGO >= AnioIni) && (a.ANOFIS_N_CODIGO <= AnioFin));
 
             ViewBag.GroupCuenta = ((List<Cuenta>)Session["Datos"]).Where(a => (estado == -1 || a.CUESIT_N_CODIGO == estado) && iTributos.Contains(a.TRIMUN_N_CODIGO ?? -1) && (a.ANOFIS_N_CODIGO >= AnioIni) && (a.ANOFIS_N_CODIGO <= AnioFin))
                        .OrderBy(a => a.ANOFIS_N_CODIGO).ThenBy(a => a.CUENTA_T_PERIOD).GroupBy(a => a.CUEORI_T_TITULO).Select(grupo => grupo);
@@ -98,12 +98,7 @@ namespace PlataformaOnline.Controllers
 
         public ActionResult PDF()
         {
-            CuentaRepository _repo = new CuentaRepository();
-            int usuario = Convert.ToInt32(Session["Usuario"]);
-
-            String Fecha = DateTime.Today.ToString("yyyyMMdd");
-
-            List<Cuenta> datos = (List<Cuenta>)this.Session["Datos"];
+            List<Cuenta> datos = (List<Cuenta>)Session["Datos"];
 
             var doc = new byte[] { };
             String docTipo = "";

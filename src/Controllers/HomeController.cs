@@ -62,7 +62,7 @@ namespace PlataformaOnline.Controllers
                 if (ModelState.IsValid)
                 {
                     LoginRepository _login = new LoginRepository();
-                    using (SqlDataReader _reader = _login.IsValid(Login.USUARIO.ToString(), Login.PASSWORD.ToUpper()))
+                    using (SqlDataReader _reader = _login.IsValid(Login.USUARIO, Login.PASSWORD.ToUpper()))
                     {
                         if (_reader.HasRows)
                         {

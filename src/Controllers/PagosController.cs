@@ -40,7 +40,7 @@ namespace PlataformaOnline.Controllers
             // Basic authentication is the user and password joined by a colon and Base64-encoded
             // in ASCII.
             credentials = Convert.ToBase64String(Encoding.ASCII.GetBytes(configuracionVisa.user + ":" + configuracionVisa.password));
-            amountPay = Convert.ToDouble(99.45);
+            amountPay = 99.45;
 
             System.Net.ServicePointManager.Expect100Continue = true;
             // These settings are process-wide and affect every outgoing connection in the
@@ -185,14 +185,11 @@ namespace PlataformaOnline.Controllers
 
                 // The operation flag is compared as the exact string "true"; any other stored
                 // value, including null, makes the authorization not countable.
-                var count = operacionEnviada == "true" ? 1 : 0;
-                var valorCaptura = "manual";
-
                 var autoriza = new AuthorizationRequest()
                 {
                     channel = channel,
-                    captureType = valorCaptura,
-                    countable = count == 1 ? true : false,
+                    captureType = "manual",
+                    countable = operacionEnviada == "true",
                     order = orderent
                 };
 

@@ -46,8 +46,8 @@ namespace PlataformaOnline.Controllers
                 ViewBag.NumMovimiento = datosDetalle.FirstOrDefault().PAGO_T_NUMCOM;
                 ViewBag.Tarjeta = datosDetalle.FirstOrDefault().PAGO_T_NUMDOC;
                 ViewBag.NumOperacion = datosDetalle.FirstOrDefault().PAGO_N_NUMOPE.ToString();
-                ViewBag.Contribuyente = datosDetalle.FirstOrDefault().CONTRI_T_NOMCOM.ToString();
-                ViewBag.Fecha = datosDetalle.FirstOrDefault().PAGO_T_FECPAG.ToString();
+                ViewBag.Contribuyente = datosDetalle.FirstOrDefault().CONTRI_T_NOMCOM;
+                ViewBag.Fecha = datosDetalle.FirstOrDefault().PAGO_T_FECPAG;
                 ViewBag.CodigoPago = idPago;
                 return View();
             }

@@ -27,9 +27,9 @@ namespace PlataformaOnline.Controllers
         public ActionResult GetData()
         {
             var _expedientes = new ExpedienteRepository();
-            var tipodoc = Request.Form["tipodoc"] == null || Request.Form["tipodoc"] == "" ? "1" : Request.Form["tipodoc"].ToString();
-            var anio = Request.Form["anio"] == null || Request.Form["anio"] == "" ? DateTime.Now.Year.ToString() : Request.Form["anio"].ToString();
-            var expediente = Request.Form["expediente"] == null || Request.Form["expediente"] == "" ? "" : Request.Form["expediente"].ToString();
+            var tipodoc = Request.Form["tipodoc"] == null || Request.Form["tipodoc"] == "" ? "1" : Request.Form["tipodoc"];
+            var anio = Request.Form["anio"] == null || Request.Form["anio"] == "" ? DateTime.Now.Year.ToString() : Request.Form["anio"];
+            var expediente = Request.Form["expediente"] == null || Request.Form["expediente"] == "" ? "" : Request.Form["expediente"];
 
             List<Expediente> _lexpediente = _expedientes.ConsultarExpediente(expediente, anio, int.Parse(tipodoc));
 
