@@ -214,7 +214,7 @@ class Conexion
             }
             comando.CommandText = "select * from " + Identificador(procedimiento) + "(" + string.Join(", ", argumentos) + ")";
             using var lector = comando.ExecuteReader();
-            var columnas = Enumerable.Range(0, lector.FieldCount).Select(i => (nombre: lector.GetName(i), tipo: lector.GetDataTypeName(i))).ToList();
+            var columnas = Enumerable.Range(0, lector.FieldCount).Select(i => (nombre: lector.GetName(i), tipo: lector.GetDataTypeName(i).Split('(')[0])).ToList();
             var filas = new List<object[]>();
             while (lector.Read())
             {

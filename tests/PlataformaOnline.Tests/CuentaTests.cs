@@ -29,6 +29,8 @@ public class CuentaTests
         r = sitio.Post("/Cuenta/GetData", ("anioIni", ""), ("anioFin", ""), ("tributos", "1"), ("estado", "0"));
         Assert.Equal(20, Sitio.Contar(r.Cuerpo, "cuenta"));
         Assert.Contains("<h3>IMPUESTO PREDIAL</h3>", r.Texto);
+        // The amounts of an account as it holds them: predial of two years ago, first period.
+        Assert.Matches(@"<td>130\.00</td>\s*<td>8\.50</td>\s*<td>15\.60</td>\s*<td>154\.10</td>", r.Cuerpo);
     }
 
     [Fact]
